@@ -1,0 +1,34 @@
+using System.Text.RegularExpressions;
+using FluentValidation;
+
+namespace Plugin.SailPlay.App.Validators
+{
+    public class BonusLinkValidator : AbstractValidator<string>
+    {
+        public BonusLinkValidator()
+        {
+            RuleFor(item => item)
+                .Must(BeAValidHost)
+                .Must(BeAValidGuid)
+                .NotEmpty()
+                .NotNull();
+        }
+
+        public new FluentValidation.Results.ValidationResult Validate(string context)
+        {
+            context = context ?? string.Empty;
+            context = context.Replace("\n", "");
+            return base.Validate(context);
+        }
+
+        private bool BeAValidHost(string link)
+        {
+            return link.ToLower().Contains("premium.mts.ru".ToLower());
+        }
+
+        private bool BeAValidGuid(string link)
+        {
+            return Regex.IsMatch(link.ToLower(), @"([a-z0-9]{8}-([a-z0-9]{4}-){3}[a-z0-9]{12})");
+        }
+    }
+}
