@@ -1,0 +1,9 @@
+using System;
+
+namespace Plugin.SailPlay.App.Models.Reiss
+{
+    public class RxOrderEvent
+    {
+        public Guid OrderId { get; set; }
+    }
+}

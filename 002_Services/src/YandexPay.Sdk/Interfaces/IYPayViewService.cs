@@ -1,0 +1,7 @@
+namespace YandexPay.Sdk.Interfaces
+{
+    public interface IYPayViewService
+    {
+        void ShowPaymentConfirmView();
+    }
+}
