@@ -18,26 +18,25 @@ namespace Resto.Front.Api
     {
         private readonly Subject<IOrder> _orderChanged = new Subject<IOrder>();
 
-        public Terminal Terminal { get; set; } = new Terminal { Id = Guid.NewGuid() };
+        public Terminal Terminal { get; set; } = new Terminal();
         public List<PaymentType> PaymentTypes { get; set; } = new List<PaymentType>();
         public List<Order> Orders { get; set; } = new List<Order>();
         [JsonIgnore] public List<string> Output { get; } = new List<string>();
         [JsonIgnore] public ICredentials Credentials { get; } = new Credentials();
         public IObservable<IOrder> OrderChanged => _orderChanged;
 
-        /// <summary>Host state from JSON; a payment names its payment type by TypeId.</summary>
+        /// <summary>Host state from JSON; a payment names its payment type by TypeName.</summary>
         public static Host Load(string json)
         {
             var host = JsonConvert.DeserializeObject<Host>(json);
             foreach (var payment in host.Orders.SelectMany(x => x.Payments))
             {
-                payment.Type = host.PaymentTypes.First(x => x.Id == payment.TypeId);
+                payment.Type = host.PaymentTypes.First(x => x.Name == payment.TypeName);
             }
 
             return host;
         }
 
-        /// <summary>Makes the host and its notifications the ones a plug-in sees.</summary>
         public void Install()
         {
             PluginContext.Operations = this;
@@ -74,9 +73,7 @@ namespace Resto.Front.Api
         }
 
         public void DeleteExternalPaymentItem(IPaymentItem paymentItem, IOrder order, ICredentials credentials)
-        {
-            EditPayments(order, x => x.Payments.RemoveAll(p => p.Id == paymentItem.Id));
-        }
+            => EditPayments(order, x => x.Payments.RemoveAll(p => p.Id == paymentItem.Id));
 
         public string TryGetOrderExternalDataByKey(IOrder order, string key)
         {
@@ -85,9 +82,7 @@ namespace Resto.Front.Api
         }
 
         public void AddOrderExternalData(string key, string value, IOrder order)
-        {
-            Edit(TryGetOrderById(order.Id), x => x.ExternalData[key] = value);
-        }
+            => Edit(TryGetOrderById(order.Id), x => x.ExternalData[key] = value);
 
         public void InfoFormat(string format, params object[] args) => Print("[log] " + string.Format(format, args));
 
@@ -138,21 +133,19 @@ namespace Resto.Front.Api
             public IPaymentItem AddExternalPaymentItem(decimal sum, bool isProcessed, ExternalPaymentItemAdditionalData additionalData,
                 object chequeAdditionalInfo, IPaymentType paymentType, IOrder order)
             {
-                var item = new PaymentItem { Id = Guid.NewGuid(), TypeId = paymentType.Id, Type = paymentType, Sum = sum };
+                var item = new PaymentItem { TypeName = paymentType.Name, Type = paymentType, Sum = sum };
                 Changes.Add(Tuple.Create<IOrder, Action<Order>>(order, x => x.Payments.Add(item.Copy())));
                 return item;
             }
 
             public void ChangePaymentItemSum(decimal sum, decimal tipsSum, decimal resultSum, IPaymentItem paymentItem, IOrder order)
-            {
-                Changes.Add(Tuple.Create<IOrder, Action<Order>>(order, x => x.Payments.First(p => p.Id == paymentItem.Id).Sum = sum));
-            }
+                => Changes.Add(Tuple.Create<IOrder, Action<Order>>(order, x => x.Payments.First(p => p.Id == paymentItem.Id).Sum = sum));
         }
     }
 
     public class Terminal : ITerminal
     {
-        public Guid Id { get; set; }
+        public Guid Id { get; set; } = Guid.NewGuid();
     }
 
     public class Credentials : ICredentials
@@ -169,10 +162,9 @@ namespace Resto.Front.Api
     public class PaymentItem : IPaymentItem
     {
         public Guid Id { get; set; } = Guid.NewGuid();
-        public Guid TypeId { get; set; }
+        public string TypeName { get; set; }
         [JsonIgnore] public IPaymentType Type { get; set; }
         public decimal Sum { get; set; }
-
         public PaymentItem Copy() => (PaymentItem)MemberwiseClone();
     }
 

@@ -9,6 +9,7 @@ namespace Awesome.Worker.Base
         private readonly string _name;
         private readonly TimeSpan _period;
         private Timer _timer;
+        private bool _disposed;
 
         protected ILogger Logger { get; }
 
@@ -35,6 +36,11 @@ namespace Awesome.Worker.Base
 
             try
             {
+                if (_disposed)
+                {
+                    return;
+                }
+
                 Logger.Information("Worker {Name} elapsed", _name);
                 Elapsed();
             }
@@ -48,9 +54,14 @@ namespace Awesome.Worker.Base
             }
         }
 
+        /// <summary>Waits for a running Elapsed to end; none runs after.</summary>
         public void Dispose()
         {
-            _timer?.Dispose();
+            lock (this)
+            {
+                _disposed = true;
+                _timer?.Dispose();
+            }
         }
     }
 }
