@@ -10,24 +10,24 @@ using Resto.Front.Api;
 
 namespace HostRunner
 {
-    public static class Program
-    {
-        public static void Main(string[] args)
-        {
-            var host = Host.Load(File.ReadAllText(args[0]));
-            host.Install();
-            var pluginType = typeof(Plugin.SailPlay.App.PluginContext).Assembly.GetTypes()
-                .Single(x => typeof(IFrontPlugin).IsAssignableFrom(x));
-            var plugin = (IFrontPlugin)Activator.CreateInstance(pluginType);
-            foreach (var order in host.Orders.ToList())
-            {
-                Enumerable.Range(0, 3).ToList().ForEach(_ => host.RaiseOrderChanged(order.Id));
-                Thread.Sleep(500);
-            }
+	public static class Program
+	{
+		public static void Main(string[] args)
+		{
+			var host = Host.Load(File.ReadAllText(args[0]));
+			host.Install();
+			var pluginType = typeof(Plugin.SailPlay.App.PluginContext).Assembly.GetTypes()
+				.Single(x => typeof(IFrontPlugin).IsAssignableFrom(x));
+			var plugin = (IFrontPlugin)Activator.CreateInstance(pluginType);
+			foreach (var order in host.Orders.ToList())
+			{
+				Enumerable.Range(0, 3).ToList().ForEach(_ => host.RaiseOrderChanged(order.Id));
+				Thread.Sleep(500);
+			}
 
-            Thread.Sleep(TimeSpan.FromSeconds(args.Length > 1 ? int.Parse(args[1]) : 30));
-            host.Orders.ForEach(x => Console.WriteLine($"Order {x.Number}: {JsonConvert.SerializeObject(x.ExternalData)}"));
-            plugin.Dispose();
-        }
-    }
+			Thread.Sleep(TimeSpan.FromSeconds(args.Length > 1 ? int.Parse(args[1]) : 30));
+			host.Orders.ForEach(x => Console.WriteLine($"Order {x.Number}: {JsonConvert.SerializeObject(x.ExternalData)}"));
+			plugin.Dispose();
+		}
+	}
 }

@@ -4,24 +4,24 @@ using System.Collections.Generic;
 
 namespace Ninject
 {
-    public class StandardKernel
-    {
-        private readonly Dictionary<Type, object> _bindings = new Dictionary<Type, object>();
+	public class StandardKernel
+	{
+		private readonly Dictionary<Type, object> _bindings = new Dictionary<Type, object>();
 
-        public Binding<T> Bind<T>() => new Binding<T>(this);
+		public Binding<T> Bind<T>() => new Binding<T>(this);
 
-        public T Get<T>() => (T)_bindings[typeof(T)];
+		public T Get<T>() => (T)_bindings[typeof(T)];
 
-        public class Binding<T>
-        {
-            private readonly StandardKernel _kernel;
+		public class Binding<T>
+		{
+			private readonly StandardKernel _kernel;
 
-            public Binding(StandardKernel kernel)
-            {
-                _kernel = kernel;
-            }
+			public Binding(StandardKernel kernel)
+			{
+				_kernel = kernel;
+			}
 
-            public void ToConstant(T value) => _kernel._bindings[typeof(T)] = value;
-        }
-    }
+			public void ToConstant(T value) => _kernel._bindings[typeof(T)] = value;
+		}
+	}
 }

@@ -7,7 +7,6 @@ namespace Plugin.SailPlay.App.Services
 {
     public class RemoteConfigService
     {
-        /// <summary>Applies the remote config onto the plug-in's config and saves it.</summary>
         public void GetAndSaveRemoteConfigs()
         {
             var loader = new PluginConfigLoader();

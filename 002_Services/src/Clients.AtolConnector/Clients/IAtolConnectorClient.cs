@@ -3,8 +3,8 @@ using Atol.Connector.App.Endpoints.Fiscalization.Advance.Models;
 
 namespace Clients.AtolConnector.Clients
 {
-    public interface IAtolConnectorClient
-    {
-        HttpResponseMessage CreateFiscalization(FiscaliztionAdvance advance);
-    }
+	public interface IAtolConnectorClient
+	{
+		HttpResponseMessage CreateFiscalization(FiscaliztionAdvance advance);
+	}
 }

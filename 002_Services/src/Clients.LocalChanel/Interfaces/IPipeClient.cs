@@ -1,9 +1,9 @@
 namespace Clients.LocalChanel.Interfaces
 {
-    public interface IPipeClient
-    {
-        void StartClient();
+	public interface IPipeClient
+	{
+		void StartClient();
 
-        void SendMessage(object message);
-    }
+		void SendMessage(object message);
+	}
 }

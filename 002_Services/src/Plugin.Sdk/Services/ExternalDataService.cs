@@ -4,24 +4,23 @@ using Resto.Front.Api.Data.Orders;
 
 namespace Plugin.Sdk.Services
 {
-    /// <summary>Order external data kept by the host.</summary>
-    public class ExternalDataService : IExternalDataService
-    {
-        private readonly IOperationService _operationService;
+	public class ExternalDataService : IExternalDataService
+	{
+		private readonly IOperationService _operationService;
 
-        public ExternalDataService(IOperationService operationService)
-        {
-            _operationService = operationService;
-        }
+		public ExternalDataService(IOperationService operationService)
+		{
+			_operationService = operationService;
+		}
 
-        public string TryGetOrderExternalData(string key, IOrder order)
-        {
-            return _operationService.TryGetOrderExternalDataByKey(order, key);
-        }
+		public string TryGetOrderExternalData(string key, IOrder order)
+		{
+			return _operationService.TryGetOrderExternalDataByKey(order, key);
+		}
 
-        public void SetOrderExternalData(string key, string value, IOrder order)
-        {
-            _operationService.AddOrderExternalData(key, value, order);
-        }
-    }
+		public void SetOrderExternalData(string key, string value, IOrder order)
+		{
+			_operationService.AddOrderExternalData(key, value, order);
+		}
+	}
 }

@@ -6,24 +6,24 @@ using YandexPay.Sdk.Models;
 
 namespace YandexPay.Sdk.Interfaces
 {
-    public interface IYPayService
-    {
-        bool ShowPaymentConfirmView(IOrder order, IOperationService operationService = null);
+	public interface IYPayService
+	{
+		bool ShowPaymentConfirmView(IOrder order, IOperationService operationService = null);
 
-        string GetToken(IOrder order, IOperationService operationService);
+		string GetToken(IOrder order, IOperationService operationService);
 
-        void AddYToken(IOrder order, string token, IOperationService operationService);
+		void AddYToken(IOrder order, string token, IOperationService operationService);
 
-        void AddYToken(YPayData data, IOperationService operationService);
+		void AddYToken(YPayData data, IOperationService operationService);
 
-        void RemoveYToken(IOrder order, IOperationService operationService);
+		void RemoveYToken(IOrder order, IOperationService operationService);
 
-        void RemoveYToken(Guid orderId, IOperationService operationService);
+		void RemoveYToken(Guid orderId, IOperationService operationService);
 
-        bool AddYPaymentItem(IOrder order, IOperationService operationService, IViewManager viewManager);
+		bool AddYPaymentItem(IOrder order, IOperationService operationService, IViewManager viewManager);
 
-        Guid? AddYOrderId(IOrder order, IOperationService operationService);
+		Guid? AddYOrderId(IOrder order, IOperationService operationService);
 
-        Guid? GetOrderId(IOrder order, IOperationService operationService);
-    }
+		Guid? GetOrderId(IOrder order, IOperationService operationService);
+	}
 }

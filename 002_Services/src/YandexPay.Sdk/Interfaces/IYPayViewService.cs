@@ -1,7 +1,7 @@
 namespace YandexPay.Sdk.Interfaces
 {
-    public interface IYPayViewService
-    {
-        void ShowPaymentConfirmView();
-    }
+	public interface IYPayViewService
+	{
+		void ShowPaymentConfirmView();
+	}
 }

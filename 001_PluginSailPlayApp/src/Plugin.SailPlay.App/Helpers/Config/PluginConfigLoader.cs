@@ -4,7 +4,6 @@ using Plugin.SailPlay.App.Models;
 
 namespace Plugin.SailPlay.App.Helpers.Config
 {
-    /// <summary>The config JSON beside the plug-in's DLL.</summary>
     public class PluginConfigLoader
     {
         private static readonly object Sync = new object();

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 namespace Plugin.SailPlay.App.Models.Reiss
 {
-    /// <summary>The order as Reiss shows it to the guest.</summary>
     public class ReissOrderHandler
     {
         public int OrderNumber { get; set; }

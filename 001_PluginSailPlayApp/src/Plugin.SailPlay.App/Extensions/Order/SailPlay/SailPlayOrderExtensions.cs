@@ -1,5 +1,4 @@
 using System;
-using System.Net;
 using System.Net.Http;
 using LazyCache;
 using Newtonsoft.Json.Linq;
@@ -39,14 +38,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
             var url = $"{new PluginConfigLoader().Load().SailPlayApiUrl}/users/info?phone={Uri.EscapeDataString(phone)}";
             using (var client = new HttpClient())
             {
-                var response = client.GetAsync(url).GetAwaiter().GetResult();
-                if (response.StatusCode == HttpStatusCode.NotFound)
-                {
-                    return null;
-                }
-
-                var user = JObject.Parse(response.EnsureSuccessStatusCode().Content.ReadAsStringAsync().GetAwaiter().GetResult());
-                return user.Value<string>("email");
+                return JObject.Parse(client.GetStringAsync(url).GetAwaiter().GetResult()).Value<string>("email");
             }
         }
     }
