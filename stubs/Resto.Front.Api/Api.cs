@@ -70,7 +70,7 @@ namespace Resto.Front.Api.Data.Security
 
 namespace Resto.Front.Api.Data.Orders
 {
-	public enum OrderStatus { New, Bill, Closed, Deleted }
+	public enum OrderStatus { New, Closed }
 
 	public interface IOrder
 	{
