@@ -24,6 +24,8 @@ namespace Resto.Front.Api
 		[JsonIgnore] public List<string> Output { get; } = new List<string>();
 		[JsonIgnore] public ICredentials Credentials { get; } = new Credentials();
 		public IObservable<IOrder> OrderChanged => _orderChanged;
+		/// <summary>Runs before each submit, as an edit from another terminal would.</summary>
+		public Action Submitting { get; set; }
 
 		/// <summary>Host state from JSON; a payment names its payment type by TypeName.</summary>
 		public static Host Load(string json)
@@ -66,6 +68,7 @@ namespace Resto.Front.Api
 
 		public void SubmitChanges(IEditSession editSession, ICredentials credentials)
 		{
+			Submitting?.Invoke();
 			foreach (var changes in ((EditSession)editSession).Changes.GroupBy(x => x.Item1.Id))
 			{
 				Edit(changes.First().Item1, order => changes.ToList().ForEach(x => x.Item2(order)), true);

@@ -109,12 +109,14 @@ namespace Plugin.SailPlay.App.Tests
 			using (new SailPlayPlugin())
 			{
 				for (var i = 0; i < 3; i++) host.RaiseOrderChanged(Order(host, 1).Id);
-				WaitFor(() => Received("[reiss]").Length > 0);
+				host.RaiseOrderChanged(Order(host, 2).Id);
+				WaitFor(() => Received("[reiss]").Length > 1);
 				Thread.Sleep(500);
 			}
 
-			Assert.Equal("[reiss] {\"OrderNumber\":1,\"Items\":[{\"Name\":\"Latte\",\"Amount\":2.0,\"Sum\":360.0},{\"Name\":\"Croissant\"," +
-				"\"Amount\":1.0,\"Sum\":150.0}],\"Sum\":510.0,\"GuestPhone\":\"79001234567\",\"Points\":25.0}", Assert.Single(Received("[reiss]")));
+			Assert.Equal(2, Received("[reiss]").Length);
+			Assert.Contains("[reiss] {\"OrderNumber\":1,\"Items\":[{\"Name\":\"Latte\",\"Amount\":2.0,\"Sum\":360.0},{\"Name\":\"Croissant\"," +
+				"\"Amount\":1.0,\"Sum\":150.0}],\"Sum\":510.0,\"GuestPhone\":\"79001234567\",\"Points\":25.0}", Received("[reiss]"));
 		}
 
 		[Fact]

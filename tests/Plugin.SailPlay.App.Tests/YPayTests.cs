@@ -35,6 +35,7 @@ namespace Plugin.SailPlay.App.Tests
 			Assert.False(service.AddYPaymentItem(Order, _host, _host));
 
 			Order.Items.Add(new OrderItem { Name = "Bread", Amount = 1, Sum = 50, ResultSum = 50 });
+			_host.Submitting = () => { _host.Submitting = null; _host.AddOrderExternalData("Guests", "2", Order); };
 			Assert.True(service.AddYPaymentItem(Order, _host, _host));
 			Assert.Equal(new[] { 400m }, YandexPayments());
 

@@ -34,7 +34,8 @@ namespace Plugin.SailPlay.App.Services
             SendOrder = new Subject<RxOrderEvent>();
             SendOrder
                 .WhereNotNull()
-                .Throttle(TimeSpan.FromMilliseconds(200))
+                .GroupBy(x => x.OrderId)
+                .SelectMany(x => x.Throttle(TimeSpan.FromMilliseconds(200)))
                 .Subscribe(SendOrderHandler).DisposeWith(_disposables);
             
             StartClient();

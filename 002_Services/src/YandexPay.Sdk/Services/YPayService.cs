@@ -242,6 +242,7 @@ namespace YandexPay.Sdk.Services
 					return false;
 				}
 
+				var unpaidSum = resultSum;
 				Policy
 					.Handle<EntityModifiedException>()
 					.WaitAndRetry(10, _ => TimeSpan.FromMilliseconds(500), (ex, _) =>
@@ -251,6 +252,7 @@ namespace YandexPay.Sdk.Services
 					})
 					.Execute(() =>
 				  {
+					  resultSum = unpaidSum;
 					  order = operationService.TryGetOrderById(order.Id);
 					  var editSession = operationService.CreateEditSession();
 					  var found = order.Payments.FirstOrDefault(s => s.Type.Id == paymentId.Value);
