@@ -75,7 +75,7 @@ namespace YandexPay.Sdk.Services
 				var paymentId = GetPaymentId(operationService);
 				if (paymentId.HasValue)
 				{
-					RemoveYandexQuicPayment(paymentId.Value, order, operationService);
+					RemoveYandexQuickPayment(paymentId.Value, order, operationService);
 				}
 
 				_externalDataService.SetOrderExternalData(UseYPayAttributeKey, string.Empty, order);
@@ -122,7 +122,7 @@ namespace YandexPay.Sdk.Services
 		        var paymentId = GetPaymentId(operationService);
 		        if (paymentId.HasValue)
 		        {
-			        RemoveYandexQuicPayment(paymentId.Value, order, operationService);
+			        RemoveYandexQuickPayment(paymentId.Value, order, operationService);
 		        }
 
 		        _logger.Information($"Remove YPayData for order {order.Number}.");
@@ -271,7 +271,7 @@ namespace YandexPay.Sdk.Services
 						  }
 						  else
 						  {
-							  RemoveYandexQuicPayment(found.Type.Id, order, operationService);
+							  RemoveYandexQuickPayment(found.Type.Id, order, operationService);
 						  }
 
 					  }
@@ -306,7 +306,7 @@ namespace YandexPay.Sdk.Services
 			}
 		}
 
-		private void RemoveYandexQuicPayment(Guid paymentId, IOrder order, IOperationService operationService)
+		private void RemoveYandexQuickPayment(Guid paymentId, IOrder order, IOperationService operationService)
 		{
 			foreach (var paymentItem in order.Payments.Where(q => q.Type.Id.Equals(paymentId)))
 			{
